@@ -89,7 +89,7 @@ public class Swarm : MonoBehaviour
             swarms[0].Kill(grunts.Count, this);
         }
 
-        for (int i = 0; i < grunts.Count; i++)
+        for (int i = 0, count = grunts.Count; i < count; i++)
         {
             if (i >= grunts.Count)
             {
