@@ -39,7 +39,7 @@ public class GameTests
         Program.Hold("d", 1.02f);
         Assert.Equal(10, Player.transform.position.x, 3);
         Assert.Equal(0, Player.transform.position.y, 3);
-        List<float> distances = Engine.Live<Grunt>().Select(g => Vector3.Distance(g.transform.position, Player.transform.position)).ToList();
+        List<float> distances = Program.Get<List<Grunt>>(Player, "grunts").Select(g => Vector3.Distance(g.transform.position, Player.transform.position)).ToList();
         Assert.All(distances, d => Assert.InRange(d, 0, 2 * Player.GetMaxSwarmDist()));
         Assert.Contains(distances, d => d > 0.5f);
     }
@@ -61,7 +61,10 @@ public class GameTests
     public void FruitAndEnemiesSpawnAroundThePlayer()
     {
         Program.Layout();
-        Program.Hold("-", 3.1f);
+        Program.Hold("-", 2.9f);
+        Assert.Equal(2, Engine.Live<Fruit>().Count);
+        Assert.Single(Engine.Live<Swarm>());
+        Program.Hold("-", 0.2f);
         List<Fruit> fruits = Engine.Live<Fruit>();
         Swarm enemy = Assert.Single(Engine.Live<Swarm>(), s => s != Player);
         Assert.Equal(3, fruits.Count);
