@@ -107,7 +107,7 @@ public class GameTests
             }
         }
         Assert.True(fruit == null);
-        Assert.True(Grunts(Player) > 10);
+        Assert.InRange(Grunts(Player), 10 + (int)fruit.GetSize(), 10 + (int)(fruit.GetSize() + 3));
         Assert.Contains(Engine.Live<Grunt>(), g => Program.Get<AudioSource>(g, "audioSource").plays > 0);
     }
 

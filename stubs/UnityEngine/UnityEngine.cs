@@ -151,6 +151,7 @@ namespace UnityEngine
     {
         public string tag;
         public readonly Transform transform;
+        public bool activeSelf { get; private set; } = true;
         internal readonly List<Component> components = new List<Component>();
 
         public GameObject()
@@ -166,6 +167,9 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+
+        // An inactive object is left out of the frames and the trigger circles.
+        public void SetActive(bool value) => activeSelf = value;
     }
 
     public class Component : Object
@@ -244,7 +248,7 @@ namespace UnityEngine
         private static readonly List<Routine> routines = new List<Routine>();
         private static readonly HashSet<(CircleCollider2D, CircleCollider2D)> touching = new HashSet<(CircleCollider2D, CircleCollider2D)>();
 
-        public static List<T> Live<T>() => live.SelectMany(o => o.components).OfType<T>().ToList();
+        public static List<T> Live<T>() => live.Where(o => o.activeSelf).SelectMany(o => o.components).OfType<T>().ToList();
 
         // Ends the scene that runs, if any, and starts an empty one at time 0 with no key held.
         public static void NewScene()

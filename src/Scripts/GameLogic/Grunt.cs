@@ -81,8 +81,9 @@ public class Grunt : MonoBehaviour
 
         fruit.transform.localScale *= 0.99f;
 
-        if (fruit.transform.localScale.magnitude < 1f)
+        if (fruit.transform.localScale.magnitude < 1f && fruit.gameObject.activeSelf)
         {   
+            fruit.gameObject.SetActive(false);
             swarm.SpawnGrunts((int)Random.Range(fruit.GetSize(), fruit.GetSize() + 3));
             Destroy(fruit.gameObject);
 
