@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class Spawner : MonoBehaviour
@@ -9,7 +10,7 @@ public class Spawner : MonoBehaviour
     [SerializeField] private int minGrunts = 2;
     [SerializeField] private int maxGrunts = 10;
     [SerializeField] private Swarm swarmPrefab;
-    [SerializeField] private System.Collections.Generic.List<Fruit> fruitPrefabs;
+    [SerializeField] private List<Fruit> fruitPrefabs;
     
     void Start()
     {
@@ -34,11 +35,11 @@ public class Spawner : MonoBehaviour
             i = (i + 1) % 3;
             if (i == 0)
             {
-                Swarm s = Instantiate(swarmPrefab, RandomPos(), Quaternion.identity).GetComponent<Swarm>();
+                Swarm s = Instantiate(swarmPrefab, RandomPos(), Quaternion.identity);
                 s.SetColor(new Color(Random.Range(0f, 0.5f), Random.Range(0f, 0.5f), Random.Range(0f, 0.5f)));
                 s.SpawnGrunts(Random.Range(minGrunts, maxGrunts + 1));
             }
-            Instantiate(fruitPrefabs[Random.Range(0,fruitPrefabs.Count)], RandomPos(), Quaternion.identity).GetComponent<Fruit>();
+            Instantiate(fruitPrefabs[Random.Range(0,fruitPrefabs.Count)], RandomPos(), Quaternion.identity);
             yield return new WaitForSeconds(spawnTime);
         }
     }
