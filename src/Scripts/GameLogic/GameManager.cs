@@ -22,7 +22,7 @@ public class GameManager : MonoBehaviour
         }
         
         playerSwarm = Instantiate(swarmPrefab, Vector3.zero, Quaternion.identity).GetComponent<Swarm>();
-        playerSwarm.IsPlayerSwarm();
+        playerSwarm.MakePlayerSwarm();
         playerSwarm.SpawnGrunts(10);
     }
 

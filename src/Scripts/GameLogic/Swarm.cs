@@ -35,7 +35,7 @@ public class Swarm : MonoBehaviour
         GameManager.singleton.RegisterSwarm(this);
     }
 
-    public void IsPlayerSwarm()
+    public void MakePlayerSwarm()
     {
         isPlayerSwarm = true;
     }
