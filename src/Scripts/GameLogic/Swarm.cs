@@ -180,16 +180,16 @@ public class Swarm : MonoBehaviour
         return maxSwarmDist;
     }
 
-    public void Kill(int x, Swarm swarm)
+    public void Kill(int count, Swarm swarm)
     {
         int gain = grunts.Count / 2;
-        StartCoroutine(KillRoutine(x, swarm, gain));
+        StartCoroutine(KillRoutine(count, swarm, gain));
     }
 
-    IEnumerator KillRoutine(int x, Swarm swarm, int gain)
+    IEnumerator KillRoutine(int count, Swarm swarm, int gain)
     {
         yield return new WaitUntil(() => !acting);
-        for (int i = 0; i < x; i++)
+        for (int i = 0; i < count; i++)
         {
             Grunt grunt = grunts[0];
             grunts.Remove(grunt);
