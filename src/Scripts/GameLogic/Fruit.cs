@@ -36,7 +36,7 @@ public class Fruit : MonoBehaviour
             yield return null;
 
             timer += Time.deltaTime;
-            sr.color = new Color(1, timer / rotTime, (timer / rotTime));
+            sr.color = new Color(1, timer / rotTime, timer / rotTime);
             if (timer >= rotTime)
             {
                 Destroy(gameObject);
